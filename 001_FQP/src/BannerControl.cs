@@ -176,7 +176,7 @@ namespace FQP
         /// </summary>
         private string checkPcc()
         {
-            Galileo gal = new Galileo();
+            FakeGalileo gal = new FakeGalileo();
             string[] lines = gal.Send("OP/W*").Split('\n');
             string pcc = "";
             foreach (string line in lines)

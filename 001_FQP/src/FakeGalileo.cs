@@ -1,3 +1,4 @@
+// Stand-in for the Galileo host: answers every command with one of two sample fare replies.
 using System;
 using System.Linq;
 using System.Threading;
