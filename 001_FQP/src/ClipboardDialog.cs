@@ -26,6 +26,8 @@ namespace FQP
 
         private void replaceButton_Click(object sender, EventArgs e)
         {
+            Clipboard.SetText("Added text");
+            this.Close();
         }
 
         private void cancelButton_Click(object sender, EventArgs e)
