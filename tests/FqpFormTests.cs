@@ -106,18 +106,13 @@ namespace Tests
         [Fact]
         public void LongCommand_WrapsAt80_AndOver240IsError()
         {
-            for (int i = 0; i < 4; i++)
-            {
-                string city = new string((char)('A' + i), 3), next = new string((char)('B' + i), 3);
-                Segment(i, city, next, i % 2 == 0 ? "AF" : "LH", "Y", "05MAR", "YOWFR" + i);
-            }
-            Assert.Equal("FQPAAA05MAR+AF.Y@YOWFR0@BBB05MAR+LH.Y@YOWFR1@CCC05MAR+AF.Y@YOWFR2@DDD05MAR+LH.Y@", command.Lines[0]);
-            Assert.Equal("YOWFR3@EEE", command.Lines[1]);
-            AssertCommandEnabled(true);
-
-            for (int i = 4; i < 12; i++)
+            for (int i = 0; i < 12; i++)
             {
                 Segment(i, new string((char)('A' + i), 3), new string((char)('B' + i), 3), i % 2 == 0 ? "AF" : "LH", "Y", "05MAR", "YOWFR" + i);
+                if (i != 3) continue;
+                Assert.Equal("FQPAAA05MAR+AF.Y@YOWFR0@BBB05MAR+LH.Y@YOWFR1@CCC05MAR+AF.Y@YOWFR2@DDD05MAR+LH.Y@", command.Lines[0]);
+                Assert.Equal("YOWFR3@EEE", command.Lines[1]);
+                AssertCommandEnabled(true);
             }
             Assert.Equal("ERROR - Command line exceeds 240 characters", command.Text);
             AssertCommandEnabled(false);
