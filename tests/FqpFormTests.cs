@@ -119,18 +119,22 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("Origin", "P1G")]
-        [InlineData("Destination", "JF")]
-        [InlineData("Carrier", "12")]
-        [InlineData("Class", "1")]
-        [InlineData("Date", "32MAX")]
-        [InlineData("Stopover", "Y")]
-        public void WrongCell_IsColouredAndShowsError(string column, string value)
+        [InlineData("itineraryGridView", "Origin", "P1G")]
+        [InlineData("itineraryGridView", "Destination", "JF")]
+        [InlineData("itineraryGridView", "Carrier", "12")]
+        [InlineData("itineraryGridView", "Class", "1")]
+        [InlineData("itineraryGridView", "Date", "32MAX")]
+        [InlineData("itineraryGridView", "Stopover", "Y")]
+        [InlineData("optionsGridView", "PoS", "P1")]
+        [InlineData("optionsGridView", "ValidatingCarrier", "12")]
+        [InlineData("optionsGridView", "TicketingDate", "5XYZ")]
+        public void WrongCell_IsColouredAndShowsError(string grid, string column, string value)
         {
             Segment(0, "prg", "jfk", "af");
-            Type(itinerary, 0, column, value);
+            DataGridView cells = Ui.Field<DataGridView>(form, grid);
+            Type(cells, 0, column, value);
 
-            Assert.Equal(Color.PeachPuff, itinerary[column, 0].Style.BackColor);
+            Assert.Equal(Color.PeachPuff, cells[column, 0].Style.BackColor);
             Assert.Equal(errorMsg, command.Text);
             AssertCommandEnabled(false);
         }
@@ -148,19 +152,6 @@ namespace Tests
             Type(options, 0, "TicketingDate", "5mar");
 
             Assert.Equal("FQPPRGJFK+AF/-ACC1.PRG/*ADT/CAF/:P/:N.T05MAR", command.Text);
-        }
-
-        [Theory]
-        [InlineData("PoS", "P1")]
-        [InlineData("ValidatingCarrier", "12")]
-        [InlineData("TicketingDate", "5XYZ")]
-        public void WrongFareOption_ShowsError(string column, string value)
-        {
-            Segment(0, "prg", "jfk", "af");
-            Type(options, 0, column, value);
-
-            Assert.Equal(errorMsg, command.Text);
-            AssertCommandEnabled(false);
         }
 
         [Fact]
