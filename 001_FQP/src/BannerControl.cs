@@ -281,6 +281,10 @@ namespace FQP
                 return end > 1 ? input.Substring(1, end - 1) : input.Trim('\"');
             }
 
+            // An unquoted path may hold spaces, so it ends at its ".exe" where it has one.
+            var iExe = input.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+            if (iExe > 0) return input.Substring(0, iExe + 4);
+
             var iComma = input.IndexOf(',');
             if (iComma > 0) return input.Substring(0, iComma).Trim();
             var iSpace = input.IndexOf(' ');

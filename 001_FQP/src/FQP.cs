@@ -1053,6 +1053,8 @@ namespace FQP
 
             // Copy FQP command from our FQP text box to Clipboard.
             transaction = transaction.Replace(">", null).Replace(Environment.NewLine, null);
+            // An emptied command box leaves nothing to copy or send.
+            if (transaction.Length == 0) return false;
             Clipboard.SetText(transaction);
 
             // Locate and transfer FQP Command to Galileo Desktop if running
@@ -1455,29 +1457,33 @@ namespace FQP
         private void itineraryGridView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
 
+            // The grid reuses its editing control, so the handler is removed before it is added.
             if (e.Control is DataGridViewTextBoxEditingControl)
-                (e.Control as TextBox).PreviewKeyDown += (S, E) =>
-                {
-                    if (E.KeyCode == Keys.Return)
-                        SendKeys.Send("{home}");
-                };
+            {
+                (e.Control as TextBox).PreviewKeyDown -= editingControl_PreviewKeyDown;
+                (e.Control as TextBox).PreviewKeyDown += editingControl_PreviewKeyDown;
+            }
 
             if (e.Control is DataGridViewComboBoxEditingControl)
-                (e.Control as ComboBox).PreviewKeyDown += (S, E) =>
-                {
-                    if (E.KeyCode == Keys.Return)
-                        SendKeys.Send("{home}");
-                };
+            {
+                (e.Control as ComboBox).PreviewKeyDown -= editingControl_PreviewKeyDown;
+                (e.Control as ComboBox).PreviewKeyDown += editingControl_PreviewKeyDown;
+            }
         }
 
         private void optionsGridView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
             if (e.Control is DataGridViewTextBoxEditingControl)
-                (e.Control as TextBox).PreviewKeyDown += (S, E) =>
-                {
-                    if (E.KeyCode == Keys.Return)
-                        SendKeys.Send("{home}");
-                };
+            {
+                (e.Control as TextBox).PreviewKeyDown -= editingControl_PreviewKeyDown;
+                (e.Control as TextBox).PreviewKeyDown += editingControl_PreviewKeyDown;
+            }
+        }
+
+        private void editingControl_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            if (e.KeyCode == Keys.Return)
+                SendKeys.Send("{home}");
         }
 
         private void optionsGridView_KeyDown(object sender, KeyEventArgs e)
