@@ -52,8 +52,8 @@ namespace FqpSpToolbar
                 if (!string.IsNullOrEmpty(triggersPath))
                 {
                     res = Remove(triggersPath);
-                    // A "failed" result adds no text, so when both files fail the user sees the
-                    // same message as when neither file was found.
+                    // A file that can't be read or saved gives a phrase naming the error, shown like
+                    // any other result.
                     if (res != "failed") resMessage = appName + " " + res + " default Quick Commands";
                 }
                 if (!string.IsNullOrEmpty(triggersPathUser))
@@ -88,10 +88,11 @@ namespace FqpSpToolbar
                 }
                 if (string.IsNullOrEmpty(resMessage)) resMessage = "Smartpoint configuration file not found";
             }
-            // Both messages are built from the returned phrases, so changing "added to" or "file
-            // not found" in Add or Main silently drops the restart or contact hint.
+            // Both messages are built from the returned phrases, so changing "added to", "file
+            // not found" or "could not be" in Add, Remove or Main silently drops the restart or
+            // contact hint.
             if (resMessage.Contains("added to")) resMessage += "\n\nPlease restart Smartpoint";
-            if (resMessage.Contains("file not found"))
+            if (resMessage.Contains("file not found") || resMessage.Contains("could not be"))
             {
                 resMessage += "\n\nPlease contact administrator " + errorReport;
                 mbIcon = MessageBoxIcon.Exclamation;
@@ -128,7 +129,7 @@ namespace FqpSpToolbar
                 }
                 else return "already installed in";
             }
-            catch { return "failed"; }
+            catch (Exception ex) { return "could not be added (" + ex.Message + ") to"; }
         }
 
         private static string Remove(string fileName)
@@ -150,7 +151,7 @@ namespace FqpSpToolbar
                 }
                 return "not found in";
             }
-            catch { return "failed"; }
+            catch (Exception ex) { return "could not be removed (" + ex.Message + ") from"; }
         }
     }
 }
