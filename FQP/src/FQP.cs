@@ -699,7 +699,7 @@ namespace FQP
             itineraryGridView.EnableHeadersVisualStyles = false;
             itineraryGridView.ColumnHeadersDefaultCellStyle.BackColor = headerBack;
             int rowHeight = (itineraryGridView.Height - itineraryGridView.ColumnHeadersHeight) / 10;
-            for (int i = 0; i < (int)segments; ++i)
+            for (int i = 0; i < segments; ++i)
             {
                 itineraryGridView.Rows.Add();
                 itineraryGridView.Rows[i].Height = rowHeight;
@@ -751,31 +751,15 @@ namespace FQP
         // Form is shown - (re) position buttons directly on top of itineraryGridView headers
         private void fqp_Shown(object sender, EventArgs e)
         {
-            Control button = new Control();
-            string column;
-
-            // Carrier
-            column = "Carrier";
-            button = carrierButton;
-            placeButton(button, column);
-
-            column = "Class";
-            button = classButton;
-            placeButton(button, column);
-
-            column = "Date";
-            button = dateButton;
-            placeButton(button, column);
-
-            column = "FareBasis";
-            button = fareButton;
-            placeButton(button, column);
+            placeButton(carrierButton, "Carrier");
+            placeButton(classButton, "Class");
+            placeButton(dateButton, "Date");
+            placeButton(fareButton, "FareBasis");
         }
 
         private void placeButton(Control button, string columnName)
         { 
-            int index;
-            index = itineraryGridView.Columns[columnName].Index;
+            int index = itineraryGridView.Columns[columnName].Index;
             button.BackColor = headerBack;
             button.Size = new Size(itineraryGridView.Columns[index].Width, itineraryGridView.ColumnHeadersHeight);
             Point location = itineraryGridView.GetCellDisplayRectangle(index, -1, false).Location;
@@ -893,14 +877,14 @@ namespace FQP
                 }
 
                 //Check whether Origin should be included
-                if (System.Convert.ToInt32(row.Index) > 0)
+                if (row.Index > 0)
                 {
-                    if (prevCity != System.Convert.ToString(originCode))
+                    if (prevCity != originCode)
                     {
                         fqp = fqp + "--";
                     }
                 }
-                if (prevCity != System.Convert.ToString(originCode))
+                if (prevCity != originCode)
                 {
                     fqp = fqp + originCode;
                 }
@@ -1122,20 +1106,18 @@ namespace FQP
             else
             {
                 // Format FQP command by wrapping the lines of text at 80 characters
-                int count = wrapText;  // Maximum number of characters allowed in a wrapping text box.
                 int index = 0;         // Keep track of current character count.
                 String result = "";    // Working string (without return chars);
-                String text = fqp;     // Text to process.
 
                 // Loop through every letter of text
-                foreach (char letter in text)
+                foreach (char letter in fqp)
                 {
                     result = result + letter;
 
                     index++;    // Increment character counter
 
                     // If return is nessesary, then return char should be added to string.
-                    if (index == count)
+                    if (index == wrapText)
                     {
                         result += Environment.NewLine;
                         index = 0;
@@ -1508,37 +1490,37 @@ namespace FQP
             // Alter keyboard stream if selected culture is Czech not requried on French etc because the keyboardd strokes match characters froms those regions
             if (InputLanguage.CurrentInputLanguage.Culture.ToString().Contains("cs"))
             {
-                switch (((char)e.KeyChar).ToString().ToLower())
+                switch (e.KeyChar.ToString().ToLower())
                 {
                     case "+":
-                        e.KeyChar = (char)'1';
+                        e.KeyChar = '1';
                         break;
                     case "ě":
-                        e.KeyChar = (char)'2';
+                        e.KeyChar = '2';
                         break;
                     case "š":
-                        e.KeyChar = (char)'3';
+                        e.KeyChar = '3';
                         break;
                     case "č":
-                        e.KeyChar = (char)'4';
+                        e.KeyChar = '4';
                         break;
                     case "ř":
-                        e.KeyChar = (char)'5';
+                        e.KeyChar = '5';
                         break;
                     case "ž":
-                        e.KeyChar = (char)'6';
+                        e.KeyChar = '6';
                         break;
                     case "ý":
-                        e.KeyChar = (char)'7';
+                        e.KeyChar = '7';
                         break;
                     case "á":
-                        e.KeyChar = (char)'8';
+                        e.KeyChar = '8';
                         break;
                     case "í":
-                        e.KeyChar = (char)'9';
+                        e.KeyChar = '9';
                         break;
                     case "é":
-                        e.KeyChar = (char)'0';
+                        e.KeyChar = '0';
                         break;
                     case "ú":
                     case "ů":
