@@ -61,7 +61,7 @@ namespace FQP
         private Button classButton;
         private Button allButton;
         private Button guideButton;
-        private Label aboutLabel;
+        private Label guideLabel;
         private DataGridViewTextBoxColumn Segment;
         private DataGridViewTextBoxColumn Origin;
         private DataGridViewTextBoxColumn Destination;
@@ -143,7 +143,7 @@ namespace FQP
             this.allButton = new Button();
             this.guideButton = new Button();
             this.alertLabel = new Label();
-            this.aboutLabel = new Label();
+            this.guideLabel = new Label();
             this.banner = new BannerControl();
             ((ISupportInitialize)this.itineraryGridView).BeginInit();
             ((ISupportInitialize)this.optionsGridView).BeginInit();
@@ -583,7 +583,7 @@ namespace FQP
             this.guideButton.TabIndex = 13;
             this.toolTips.SetToolTip(this.guideButton, "Displays FQP User Guide in the WEB browser");
             this.guideButton.UseVisualStyleBackColor = true;
-            this.guideButton.Click += new EventHandler(this.aboutButton_Click);
+            this.guideButton.Click += new EventHandler(this.guideButton_Click);
             //
             // alertLabel
             //
@@ -599,16 +599,16 @@ namespace FQP
             this.alertLabel.TextAlign = ContentAlignment.MiddleCenter;
             this.alertLabel.Visible = false;
             //
-            // aboutLabel
+            // guideLabel
             //
-            this.aboutLabel.AutoSize = true;
-            this.aboutLabel.Font = new Font("Microsoft Sans Serif", 7.8F, FontStyle.Regular, GraphicsUnit.Point, (byte)238);
-            this.aboutLabel.Location = new Point(670, 420);
-            this.aboutLabel.MaximumSize = new Size(40, 0);
-            this.aboutLabel.Name = "aboutLabel";
-            this.aboutLabel.Size = new Size(35, 26);
-            this.aboutLabel.TabIndex = 12;
-            this.aboutLabel.Text = "User &Guide";
+            this.guideLabel.AutoSize = true;
+            this.guideLabel.Font = new Font("Microsoft Sans Serif", 7.8F, FontStyle.Regular, GraphicsUnit.Point, (byte)238);
+            this.guideLabel.Location = new Point(670, 420);
+            this.guideLabel.MaximumSize = new Size(40, 0);
+            this.guideLabel.Name = "guideLabel";
+            this.guideLabel.Size = new Size(35, 26);
+            this.guideLabel.TabIndex = 12;
+            this.guideLabel.Text = "User &Guide";
             //
             // banner
             //
@@ -628,7 +628,7 @@ namespace FQP
             this.ClientSize = new Size(758, 664);
             this.Controls.Add(this.banner);
             this.Controls.Add(this.alertLabel);
-            this.Controls.Add(this.aboutLabel);
+            this.Controls.Add(this.guideLabel);
             this.Controls.Add(this.guideButton);
             this.Controls.Add(this.allButton);
             this.Controls.Add(this.dateButton);
@@ -1165,31 +1165,31 @@ namespace FQP
             }
         }
 
-        private void checkOptions(int cell)
+        private void checkOptions(int column)
         {
             bool err = false;
-            string col = System.Convert.ToString(optionsGridView.CurrentCell.Value).ToUpper().Replace(" ", "");
-            optionsGridView.CurrentCell.Value = col;
-            string colName = optionsGridView.Columns[cell].Name;
+            string value = System.Convert.ToString(optionsGridView.CurrentCell.Value).ToUpper().Replace(" ", "");
+            optionsGridView.CurrentCell.Value = value;
+            string colName = optionsGridView.Columns[column].Name;
             Color bg = cellBack;
-            if (!string.IsNullOrEmpty(col))
+            if (!string.IsNullOrEmpty(value))
             {
                 switch (colName)
                 {
                     case "PoS":
-                        err = checkCity(col);
+                        err = checkCity(value);
                         break;
                     case "ValidatingCarrier":
-                        err = checkCarrier(col);
+                        err = checkCarrier(value);
                         break;
                     case "TicketingDate":
                         // Add leading zero if missing
-                        if (checkRegex(@"\b\d[A-Z]{3}", col))
+                        if (checkRegex(@"\b\d[A-Z]{3}", value))
                         {
-                            col = "0" + col;
-                            optionsGridView.CurrentCell.Value = col;
+                            value = "0" + value;
+                            optionsGridView.CurrentCell.Value = value;
                         }
-                        err = checkDate(col);
+                        err = checkDate(value);
                         break;
                     default:
                         break;
@@ -1260,37 +1260,37 @@ namespace FQP
         private void checkItinerary(int row, int column)
         {
             // Format value in cell in preparation for validation
-            string col = System.Convert.ToString(itineraryGridView.Rows[row].Cells[column].Value).ToUpper().Replace(" ", "");
+            string value = System.Convert.ToString(itineraryGridView.Rows[row].Cells[column].Value).ToUpper().Replace(" ", "");
             string colName = itineraryGridView.Columns[column].Name;
-            itineraryGridView.Rows[row].Cells[column].Value = col;
+            itineraryGridView.Rows[row].Cells[column].Value = value;
             bool err = false;
             Color bg = cellBack;
-            if (!string.IsNullOrEmpty(col))
+            if (!string.IsNullOrEmpty(value))
             {
                 bg = cellBack;
                 switch (colName)
                 {
                     case "Origin":
                     case "Destination":
-                        err = checkCity(col);
+                        err = checkCity(value);
                         break;
                     case "Carrier":
-                        err = checkCarrier(col);
+                        err = checkCarrier(value);
                         break;
                     case "Class":
-                        err = checkClass(col);
+                        err = checkClass(value);
                         break;
                     case "Date":
                         // Add leading zero if missing
-                        if (checkRegex(@"\b\d[A-Z]{3}", col))
+                        if (checkRegex(@"\b\d[A-Z]{3}", value))
                         {
-                            col = "0" + col;
-                            itineraryGridView.CurrentCell.Value = col;
+                            value = "0" + value;
+                            itineraryGridView.CurrentCell.Value = value;
                         }
-                        err = checkDate(col);
+                        err = checkDate(value);
                         break;
                     case "Stopover":
-                        err = checkStopover(col);
+                        err = checkStopover(value);
                         break;
                     default:
                         break;
@@ -1542,7 +1542,7 @@ namespace FQP
 
         #region "User interface design items"
         //Launch User Guide button click event
-        private void aboutButton_Click(object sender, EventArgs e)
+        private void guideButton_Click(object sender, EventArgs e)
         {
             try
             {
