@@ -40,11 +40,11 @@ namespace FqpSpToolbar
             catch { }
 
             Boolean uninstall = false, silentLaunch = false;
-            foreach (string line in args) {
+            foreach (string arg in args) {
                 // Matching is by substring, so any argument containing "-u" (for example "-user")
                 // selects uninstall, and "silent" anywhere turns off the message box.
-                if (line.ToLower().Contains("-u")) uninstall = true;
-                if (line.ToLower().Contains("silent")) silentLaunch = true;
+                if (arg.ToLower().Contains("-u")) uninstall = true;
+                if (arg.ToLower().Contains("silent")) silentLaunch = true;
             }       
             string res = "";
             string resMessage = "";
@@ -110,20 +110,20 @@ namespace FqpSpToolbar
                 // inside another command, counts as already installed and nothing is added.
                 if (!xmlDoc.OuterXml.Contains(RegExp))
                 {
-                    XmlElement xmlElement1 = xmlDoc.CreateElement("Command");
-                    xmlElement1.SetAttribute("Name", Keyword);
-                    XmlNode node = xmlDoc.CreateElement("Connection"); node.InnerText = @"Both"; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("RegExp"); node.InnerText = RegExp; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("Keyword"); node.InnerText = Keyword; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("Type"); node.InnerText = "EXE"; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("HasMenuItem"); node.InnerText = "True"; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("FullPath"); node.InnerText = FullPath; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("FavoriteMenu"); node.InnerText = "1"; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("Category"); node.InnerText = "Air"; xmlElement1.AppendChild(node);
-                    node = xmlDoc.CreateElement("UseExternalBrowser"); node.InnerText = "False"; xmlElement1.AppendChild(node);
+                    XmlElement commandElement = xmlDoc.CreateElement("Command");
+                    commandElement.SetAttribute("Name", Keyword);
+                    XmlNode node = xmlDoc.CreateElement("Connection"); node.InnerText = @"Both"; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("RegExp"); node.InnerText = RegExp; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("Keyword"); node.InnerText = Keyword; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("Type"); node.InnerText = "EXE"; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("HasMenuItem"); node.InnerText = "True"; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("FullPath"); node.InnerText = FullPath; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("FavoriteMenu"); node.InnerText = "1"; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("Category"); node.InnerText = "Air"; commandElement.AppendChild(node);
+                    node = xmlDoc.CreateElement("UseExternalBrowser"); node.InnerText = "False"; commandElement.AppendChild(node);
                     // The new command is appended as the last child of the root element, after any
                     // existing commands.
-                    xmlDoc.DocumentElement.AppendChild(xmlElement1);
+                    xmlDoc.DocumentElement.AppendChild(commandElement);
                     xmlDoc.Save(fileName);
                     return "added to";
                 }

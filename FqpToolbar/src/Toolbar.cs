@@ -59,13 +59,13 @@ namespace FqpToolbar
 
         static void Add()
         {
-            String taddMsg = appName + " shortcut added to Galileo Desktop Toolbar";
-            String panelMsg = appName + " shortcut already installed in Galileo Desktop toolbar";
+            String addedMsg = appName + " shortcut added to Galileo Desktop Toolbar";
+            String installedMsg = appName + " shortcut already installed in Galileo Desktop toolbar";
 
             if (lang == "cs")
             {
-                taddMsg = "Odkaz na aplikaci " + appName + " přidán do nabídky Galileo Desktopu";
-                panelMsg = "Nabídka Galileo Desktopu již odkaz na aplikaci " + appName + " obsahuje";
+                addedMsg = "Odkaz na aplikaci " + appName + " přidán do nabídky Galileo Desktopu";
+                installedMsg = "Nabídka Galileo Desktopu již odkaz na aplikaci " + appName + " obsahuje";
             }
 
              XmlDocument doc = new XmlDocument();
@@ -118,12 +118,12 @@ namespace FqpToolbar
 
                      // The success message is shown even in silent mode; only the
                      // already-installed notice is suppressed.
-                     MessageBox.Show( taddMsg, "   Galileo Desktop", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                     MessageBox.Show( addedMsg, "   Galileo Desktop", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                 }
                 else if (!silent)
                 {
-                    MessageBox.Show(panelMsg, "   Galileo Desktop", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(installedMsg, "   Galileo Desktop", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
                 
              }
